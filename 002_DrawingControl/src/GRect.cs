@@ -1,0 +1,73 @@
+using System.Windows.Media;
+using System.Windows;
+
+
+namespace DrawingControl
+{
+    /// <summary>
+    /// Plain outline rectangle shaped by two clicks; no handles, so it cannot be resized by
+    /// dragging.
+    /// </summary>
+    public class GRect : DrawingBase
+    {
+        public Rect Rect { get; set; }
+
+        public GRect()
+            : base()
+        {
+            
+        }
+
+        public GRect(bool isDash)
+            : base()
+        {
+            this.brushNormal = Brushes.Transparent;
+            // Dashed white pen for the isDash constructor: 5 units drawn, 4 skipped, scaled by the
+            // pen width.
+            this.penNormal = new Pen(Brushes.White, 1 * this.ScaleSize);
+            var dash = new DashStyle();
+            dash.Offset = 0;
+            dash.Dashes = new DoubleCollection();
+            dash.Dashes.Add(5);
+            dash.Dashes.Add(4);
+            this.penNormal.DashStyle = dash;
+        }
+
+        public override void CreatePoint(Point p, bool isChangeLast = false)
+        {
+            if (isChangeLast)
+            {
+                this.Rect = new Rect(this.Rect.TopLeft, p);
+            }
+            else
+            {
+                this.Rect = new Rect(p, p);
+            }
+        }
+
+        public override void Draw(bool isSelected = false)
+        {
+            this.IsSelect = isSelected;
+
+            Brush brush = isSelected ? this.brushSelected : this.brushNormal;
+
+            // A new red pen every time, so neither the dashed pen nor selection affects what is
+            // drawn.
+            Pen pen = new Pen(Brushes.Red, 1);
+
+            using (DrawingContext drawingContext = Visual.RenderOpen())
+            {
+                // Null fill means only the outline takes part in hit testing.
+                drawingContext.DrawRectangle(null, pen, this.Rect);
+
+                drawingContext.Close();
+            }
+        }
+
+
+        public override void SetTransform(Vector v,HTPBase pe = null)
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+
+namespace ThridLibray
+{
+    /// <summary>
+    /// Chunk entries keyed by index, with no requirement that the indices be contiguous.
+    /// </summary>
+    class ChunkData : IChunkData
+    {
+        public virtual uint ChunkCount
+        {
+            get
+            {
+                return (uint)m_oChunDataList.Count;
+            }
+        }
+
+        public virtual bool GetChunkIdByIndex(uint nIndex, ref uint nChunkID)
+        {
+            if (m_oChunDataList.ContainsKey(nIndex))
+            {
+                nChunkID = m_oChunDataList[nIndex].ChunkID;
+                return true;
+            }
+            return false;
+        }
+
+        public virtual bool GetChunkDataByIndex(uint nIndex, ref uint nChunkID, ref List<string> oChunkList)
+        {
+            if (m_oChunDataList.ContainsKey(nIndex))
+            {
+                nChunkID = m_oChunDataList[nIndex].ChunkID;
+                oChunkList = m_oChunDataList[nIndex].ParamNames;
+                return true;
+            }
+            return false;
+        }
+
+        public virtual bool GetChunkDataByChunkID(uint nChunkID, ref List<string> oChunkList)
+        {
+            bool bRet = false;
+            // Walks the indices from 0 up to Count. When the indices have gaps, the indexer throws
+            // KeyNotFoundException on a missing key.
+            for (uint i = 0; i < m_oChunDataList.Count; ++i)
+            {
+                if (m_oChunDataList[i].ChunkID == nChunkID)
+                {
+                    oChunkList = m_oChunDataList[i].ParamNames;
+                    bRet = true;
+                    break;
+                }
+            }
+
+            return bRet;
+        }
+
+        /// <summary>
+        /// Overwrites an existing index or adds a new one; the list is stored by reference, not
+        /// copied.
+        /// </summary>
+        public bool SetChunkData(uint nIndex, uint nChunkID, List<string> paramNames)
+        {
+            if (m_oChunDataList.ContainsKey(nIndex))
+            {
+                m_oChunDataList[nIndex].ChunkID = nChunkID;
+                m_oChunDataList[nIndex].ParamNames = paramNames;
+            }
+            else
+            {
+                ChunkDataMeta oMeta = new ChunkDataMeta();
+                oMeta.ChunkID = nChunkID;
+                oMeta.ParamNames = paramNames;
+                m_oChunDataList.Add(nIndex, oMeta);
+            }
+            return true;
+        }
+
+        Dictionary<uint, ChunkDataMeta> m_oChunDataList = new Dictionary<uint, ChunkDataMeta>();
+    }
+
+    class ChunkDataMeta
+    {
+        private uint m_nChunkID;
+        public uint ChunkID
+        {
+            get { return this.m_nChunkID; }
+            set { this.m_nChunkID = value; }
+        }
+
+        public List<string> ParamNames
+        {
+            get { return this.m_oParamNames; }
+            set { this.m_oParamNames = value; }
+        }
+
+        List<string> m_oParamNames = new List<string>();
+    }
+}
