@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Installs what is missing, builds every project and runs all the tests.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+need=()
+command -v mono >/dev/null 2>&1 || need+=(mono-devel)
+dpkg -s libgdiplus >/dev/null 2>&1 || need+=(libgdiplus)
+if [ ${#need[@]} -gt 0 ]; then
+  apt-get update
+  DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
+fi
+
+# The code's paths use backslashes; Mono maps them.
+export MONO_IOMAP=all
+
+dotnet build AccessStation.sln
+dotnet test AccessStation.sln --no-build
