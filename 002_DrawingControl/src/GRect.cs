@@ -51,9 +51,8 @@ namespace DrawingControl
 
             Brush brush = isSelected ? this.brushSelected : this.brushNormal;
 
-            // A new red pen every time, so neither the dashed pen nor selection affects what is
-            // drawn.
-            Pen pen = new Pen(Brushes.Red, 1);
+            // The shape's own pen: red from the plain constructor, dashed white from isDash.
+            Pen pen = this.penNormal;
 
             using (DrawingContext drawingContext = Visual.RenderOpen())
             {

@@ -31,12 +31,12 @@ namespace DrawingControl
         private void CreateExtendPoint()
         {
             this.extendPoints.Clear();
-            // Handles are rotated about rotateCenter as it was before this call; rotateCenter is
-            // only moved to the new midpoint at the end, so after a resize they lag one step
-            // behind.
+            // Handles are rotated about the new midpoint, the centre Draw rotates the rectangle
+            // about.
             double x0, x1, x2, y0, y1, y2;
             x0 = Points[0].X; x1 = (Points[0].X + Points[1].X) / 2; x2 = Points[1].X;
             y0 = Points[0].Y; y1 = (Points[0].Y + Points[1].Y) / 2; y2 = Points[1].Y;
+            rotateCenter = new Point(x1, y1);
 
             var pe1 = new HTPRect() { ExtendType = PointExtendType.ResizeTopLeft };
             pe1.P = GetAfterRotate(new Point(x0, y0));
@@ -75,8 +75,6 @@ namespace DrawingControl
             // at (50,-20) before rotation.
             pe9.P = GetAfterRotate(new Point(x1, y0 - 20));
             extendPoints.Add(pe9);
-
-            rotateCenter = new Point(x1, y1);
         }
         public override void CreatePoint(Point p, bool isChangeLast = false)
         {
