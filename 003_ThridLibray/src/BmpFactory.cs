@@ -86,10 +86,9 @@ namespace ThridLibray
                 }
                 else
                 {
-                    // Row-by-row copy skips the padding. It copies width bytes per row, which
-                    // covers a whole row only for mono, where width equals stride.
+                    // Row-by-row copy skips the padding, one packed stride per row.
                     for (int row = 0; row < bitmap.Height; row++)
-                        CopyMemory(new IntPtr(pScan0.ToInt64() + row * bitmapData.Stride), new IntPtr(buffer.ToInt64() + row * stride), width);
+                        CopyMemory(new IntPtr(pScan0.ToInt64() + row * bitmapData.Stride), new IntPtr(buffer.ToInt64() + row * stride), stride);
                 }
                 bitmap.UnlockBits(bitmapData);
             }
@@ -117,7 +116,7 @@ namespace ThridLibray
                 else
                 {
                     for (int row = 0; row < bitmap.Height; row++)
-                        Marshal.Copy(buffer, row * stride, new IntPtr(pScan0.ToInt64() + row * bitmapData.Stride), width);
+                        Marshal.Copy(buffer, row * stride, new IntPtr(pScan0.ToInt64() + row * bitmapData.Stride), stride);
                 }
                 bitmap.UnlockBits(bitmapData);
             }
