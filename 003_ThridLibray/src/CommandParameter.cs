@@ -1,5 +1,5 @@
 using System;
-using Melnonex.LConv;
+using Dahua.LConv;
 
 namespace ThridLibray
 {

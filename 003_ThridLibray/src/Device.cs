@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using Melnonex.LConv;
+using Dahua.LConv;
 
 
 namespace ThridLibray
