@@ -6,6 +6,8 @@ cd "$(dirname "$0")"
 need=()
 command -v mono >/dev/null 2>&1 || need+=(mono-devel)
 dpkg -s libgdiplus >/dev/null 2>&1 || need+=(libgdiplus)
+# gcc builds the C stand-ins in stubs/native during the build (stubs/native/native.targets).
+command -v gcc >/dev/null 2>&1 || need+=(gcc libc6-dev)
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
