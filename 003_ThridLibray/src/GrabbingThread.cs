@@ -66,8 +66,8 @@ namespace ThridLibray
             }
         }
         /// <summary>
-        /// Only the frame's image pointer is queued, not the pixels, so the native frame must
-        /// outlive the handler that consumes this data.
+        /// The frame's pixels are copied into the queued data, so the handler may run after the
+        /// frame is disposed.
         /// </summary>
         public virtual unsafe void Schedule(ref CLC_Frame frame)
         {
@@ -84,9 +84,10 @@ namespace ThridLibray
                 }
             }
 
+            byte[] pixels = new byte[frame.getImageSize()];
+            System.Runtime.InteropServices.Marshal.Copy(frame.getImage(), pixels, 0, pixels.Length);
             GrabbedRawData GrabResult = new GrabbedRawData(
-                    frame.getImage(),
-                    Convert.ToInt32(frame.getImageSize()),
+                    pixels,
                     Convert.ToInt32(frame.getImageWidth()),
                     Convert.ToInt32(frame.getImageHeight()),
                     frame.getImagePixelFormat(),
