@@ -107,6 +107,7 @@ namespace DBLibrary
                 typeof(t_picture),
                 typeof(t_staff),
                 typeof(t_pc),
+                typeof(t_user),
                 typeof(t_cardConvert));
             #endregion
 

@@ -1,5 +1,6 @@
 using SqlSugar;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
@@ -89,6 +90,16 @@ namespace DBLibrary.Model
         /// </summary>
         [SugarColumn(IsNullable = true)]
         public DateTime UpdateTime { get; set; }
+
+        /// <summary>
+        /// Checks the named property against its own validation attributes; the first message, or "" when valid
+        /// </summary>
+        protected override string StringValueValidate(string columnName)
+        {
+            var results = new List<ValidationResult>();
+            Validator.TryValidateProperty(GetType().GetProperty(columnName).GetValue(this), new ValidationContext(this) { MemberName = columnName }, results);
+            return results.Count > 0 ? results[0].ErrorMessage : "";
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
         protected void InvokeOnPropertyChanged([CallerMemberName] string i_strPropertyName = null)
