@@ -85,7 +85,8 @@ static void demosaic(const u8 *s, int w, int h, const char *tile, u8 *bgr)
  * (3: BGR24, 1: Mono8). nraw < 0 skips the source length check. Returns 0 if nothing written. */
 static int decode(const u8 *raw, long nraw, int w, int h, int padx, unsigned fmt, int bpp, u8 *dst, long ndst)
 {
-    if (!raw || !dst || w <= 0 || h <= 0 || padx < 0 || (bpp != 1 && bpp != 3) || !known(fmt))
+    if (!raw || !dst || w <= 0 || h <= 0 || padx < 0 || (bpp != 1 && bpp != 3) || !known(fmt) ||
+        (fmt == UYVY && w % 2))
         return 0;
     long stride = row_bytes(fmt, w) + padx;
     if ((nraw >= 0 && nraw < stride * (h - 1) + row_bytes(fmt, w)) || ndst < (long)w * h * bpp)
