@@ -1,4 +1,5 @@
 using System.Reflection;
+using Dahua.LConv;
 
 
 namespace ThridLibray

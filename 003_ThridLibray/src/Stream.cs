@@ -102,7 +102,7 @@ namespace ThridLibray
         ///<br />
         /// [I] MaximumImaged   本次抓图数量，0表示连续抓取 <br />
         /// [I] Strategy        拉流缓存策略。<br />
-        private bool GrabbedByCache(long maxImaged, GrabStrategy strategy)
+        private bool GrabbedByCache(long maxImaged, GrabStrategyEnum strategy)
         {
             // The thread and its subscription are created once and reused. The handler is added
             // only when the thread is started here, so a later start does not forward each frame
@@ -146,7 +146,7 @@ namespace ThridLibray
         ///<br />
         /// [I] MaximumImaged   本次抓图数量，0表示连续抓取 <br />
         /// [I] Strategy        拉流缓存策略。<br />
-        private bool GrabbedByLoopThread(long maxImaged, GrabStrategy strategy)
+        private bool GrabbedByLoopThread(long maxImaged, GrabStrategyEnum strategy)
         {
             // Frames arrive in onGrabbing on the SDK's thread and are raised there as
             // ImageGrabbed, unless an unmanaged handler was added.
@@ -172,7 +172,7 @@ namespace ThridLibray
         ///<br />
         /// [I] MaximumImaged   本次抓图数量，0表示连续抓取 <br />
         /// [I] Strategy        拉流缓存策略。<br />
-        private bool GrabbedByUser(long maxImaged, GrabStrategy strategy)
+        private bool GrabbedByUser(long maxImaged, GrabStrategyEnum strategy)
         {
             // No callback is attached in this mode. Frames have to be pulled with WaitForOneFrame
             // or WaitForOneShot.

@@ -1,4 +1,5 @@
 using System;
+using Dahua.LConv;
 
 namespace ThridLibray
 {

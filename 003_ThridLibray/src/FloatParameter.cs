@@ -1,0 +1,134 @@
+using System;
+using Dahua.LConv;
+
+namespace ThridLibray
+{
+    /// <summary>
+    /// Wraps one SDK double node. Every getter returns 0 when the node is null or the SDK call
+    /// throws, so 0 cannot be told apart from a real value of 0.
+    /// </summary>
+    internal class FloatParameter : IFloatParameter, IDisposable
+    {
+        private CLC_DoubleNode m_node = null;
+
+        public FloatParameter(CLC_DoubleNode node)
+        {
+            m_node = node;
+        }
+
+        #region IFloatParameter 成员
+
+        public virtual Double GetMaximum()
+        {
+            Double n = Convert.ToDouble(0);
+            try
+            {
+                if (m_node == null)
+                    return n;
+                // The SDK fills a boxed ValueType by ref, so it is seeded with a boxed Double and
+                // converted back after the call.
+                ValueType nDes = Convert.ToDouble(0);
+                m_node.getMaxVal(ref nDes);
+                n = Convert.ToDouble(nDes);
+                return n;
+            }
+            catch (Exception e)
+            {
+                Catcher.Show(e);
+                return n;
+            }
+        }
+
+        public virtual Double GetMinimum()
+        {
+            Double n = Convert.ToDouble(0);
+            try
+            {
+                if (m_node == null)
+                    return n;
+                ValueType nDes = Convert.ToDouble(0);
+                m_node.getMinVal(ref nDes);
+                n = Convert.ToDouble(nDes);
+                return n;
+            }
+            catch (Exception e)
+            {
+                Catcher.Show(e);
+                return n;
+            }
+        }
+
+        public virtual Double GetIncrement()
+        {
+            Double n = Convert.ToDouble(0);
+            try
+            {
+                if (m_node == null)
+                    return n;
+                ValueType nDes = Convert.ToDouble(0);
+                m_node.getIncrement(ref nDes);
+                n = Convert.ToDouble(nDes);
+                return n;
+            }
+            catch (Exception e)
+            {
+                Catcher.Show(e);
+                return n;
+            }
+        }
+
+        public virtual Double GetValue()
+        {
+            Double n = Convert.ToDouble(0);
+            try
+            {
+                if (m_node == null)
+                    return n;
+                ValueType nDes = Convert.ToDouble(0);
+                m_node.getValue(ref nDes);
+                n = Convert.ToDouble(nDes);
+                return n;
+            }
+            catch (Exception e)
+            {
+                Catcher.Show(e);
+                return n;
+            }
+        }
+
+        /// <summary>
+        /// Returns false when the node is null or the SDK throws; otherwise it returns whatever the
+        /// SDK reports.
+        /// </summary>
+        public virtual bool SetValue(Double value)
+        {
+            try
+            {
+                if (m_node != (CLC_DoubleNode)null)
+                {
+                    return m_node.setValue(value);
+                }
+            }
+            catch (Exception e)
+            {
+                Catcher.Show(e);
+            }
+            return false;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Disposes the wrapped node, so the wrapper owns it. A second call does nothing because
+        /// the field is cleared.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            if (m_node != (CLC_DoubleNode)null)
+            {
+                m_node.Dispose();
+                m_node = null;
+            }
+        }
+    }
+}
