@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Threading.Tasks;
 using LinqToDB;
 using LinqToDB.Mapping;
@@ -16,9 +17,12 @@ namespace SqlSugar
     public class SugarQueryable<T>
     {
         private IQueryable<T> _query;
+        /// <summary>After Select: the rows ordered by the given text, then projected.</summary>
+        private readonly Func<string, IQueryable<T>> _projected;
         private string _orderBy;
 
         internal SugarQueryable(IQueryable<T> query) { _query = query; }
+        internal SugarQueryable(Func<string, IQueryable<T>> projected) { _projected = projected; }
 
         /// <summary>Reads from tableName instead of the entity's mapped table.</summary>
         public SugarQueryable<T> AS(string tableName)
@@ -35,45 +39,32 @@ namespace SqlSugar
 
         public SugarQueryable<TResult> Select<TResult>(Expression<Func<T, TResult>> expression)
         {
-            return new SugarQueryable<TResult>(_query.Select(expression));
+            var rows = _query;
+            return new SugarQueryable<TResult>(orderBy => Rows.Order(rows, orderBy).Select(expression));
         }
 
-        /// <summary>orderByFields is SQL order text, such as "UpdateTime desc, StaffId".</summary>
+        /// <summary>orderByFields is SQL order text over the table's columns, such as "UpdateTime desc, StaffId".</summary>
         public SugarQueryable<T> OrderByIF(bool isOrderBy, string orderByFields)
         {
             if (isOrderBy) _orderBy = orderByFields;
             return this;
         }
 
-        /// <summary>
-        /// Applies the order text: comma-separated column names of the queried (or selected) rows,
-        /// each optionally followed by asc or desc.
-        /// </summary>
-        private IQueryable<T> Ordered()
+        private IQueryable<T> Ordered(string orderBy)
         {
-            var query = _query;
-            foreach (var item in (_orderBy ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select((text, i) => new { text, i }))
-            {
-                var words = item.text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                var x = Expression.Parameter(typeof(T), "x");
-                var key = Expression.Lambda(Expression.PropertyOrField(x, words[0].Split('.').Last().Trim('`')), x);
-                var descending = words.Length > 1 && words[1].Equals("desc", StringComparison.OrdinalIgnoreCase);
-                var method = (item.i == 0 ? "OrderBy" : "ThenBy") + (descending ? "Descending" : "");
-                query = query.Provider.CreateQuery<T>(Expression.Call(typeof(Queryable), method, new[] { typeof(T), key.ReturnType }, query.Expression, Expression.Quote(key)));
-            }
-            return query;
+            return _projected != null ? _projected(orderBy) : Rows.Order(_query, orderBy);
         }
 
         public Task<List<T>> ToListAsync()
         {
-            return LinqToDB.Async.AsyncExtensions.ToListAsync(Ordered());
+            return LinqToDB.Async.AsyncExtensions.ToListAsync(Ordered(_orderBy));
         }
 
         /// <summary>pageIndex counts from 1; totalNumber receives the count of all matching rows.</summary>
         public async Task<List<T>> ToPageListAsync(int pageIndex, int pageSize, RefAsync<int> totalNumber)
         {
             totalNumber.Value = await CountAsync();
-            return await LinqToDB.Async.AsyncExtensions.ToListAsync(Ordered().Skip((pageIndex - 1) * pageSize).Take(pageSize));
+            return await LinqToDB.Async.AsyncExtensions.ToListAsync(Ordered(_orderBy).Skip((pageIndex - 1) * pageSize).Take(pageSize));
         }
 
         /// <summary>One DataTable column for each mapped column.</summary>
@@ -83,29 +74,29 @@ namespace SqlSugar
             var table = new DataTable(typeof(T).Name);
             foreach (var column in columns)
                 table.Columns.Add(column.ColumnName, Nullable.GetUnderlyingType(column.MemberType) ?? column.MemberType);
-            foreach (var row in Ordered().ToList())
+            foreach (var row in Ordered(_orderBy).ToList())
                 table.Rows.Add(columns.Select(c => c.MemberAccessor.GetValue(row) ?? DBNull.Value).ToArray());
             return table;
         }
 
         public Task<int> CountAsync()
         {
-            return LinqToDB.Async.AsyncExtensions.CountAsync(_query);
+            return LinqToDB.Async.AsyncExtensions.CountAsync(Ordered(null));
         }
 
         public Task<int> CountAsync(Expression<Func<T, bool>> expression)
         {
-            return LinqToDB.Async.AsyncExtensions.CountAsync(_query, expression);
+            return LinqToDB.Async.AsyncExtensions.CountAsync(Ordered(null), expression);
         }
 
         public async Task<int> SumAsync(Expression<Func<T, int>> expression)
         {
-            return await LinqToDB.Async.AsyncExtensions.SumAsync(_query.Select(expression).Select(x => (int?)x)) ?? 0;
+            return await LinqToDB.Async.AsyncExtensions.SumAsync(Ordered(null).Select(expression).Select(x => (int?)x)) ?? 0;
         }
 
         public bool Any(Expression<Func<T, bool>> expression)
         {
-            return _query.Any(expression);
+            return Ordered(null).Any(expression);
         }
     }
 
@@ -117,13 +108,14 @@ namespace SqlSugar
 
         public SugarQueryable<T, T2> WhereIF(bool isWhere, Expression<Func<T, T2, bool>> expression)
         {
-            if (isWhere) _rows = _rows.Where(Joins.OverRow<JoinRow<T, T2>, bool>(expression));
+            if (isWhere) _rows = _rows.Where(Rows.OverRow<JoinRow<T, T2>, bool>(expression));
             return this;
         }
 
         public SugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, TResult>> expression)
         {
-            return new SugarQueryable<TResult>(_rows.Select(Joins.OverRow<JoinRow<T, T2>, TResult>(expression)));
+            var rows = _rows;
+            return new SugarQueryable<TResult>(orderBy => Rows.Order(rows, orderBy).Select(Rows.OverRow<JoinRow<T, T2>, TResult>(expression)));
         }
     }
 
@@ -135,13 +127,14 @@ namespace SqlSugar
 
         public SugarQueryable<T, T2, T3> WhereIF(bool isWhere, Expression<Func<T, T2, T3, bool>> expression)
         {
-            if (isWhere) _rows = _rows.Where(Joins.OverRow<JoinRow<T, T2, T3>, bool>(expression));
+            if (isWhere) _rows = _rows.Where(Rows.OverRow<JoinRow<T, T2, T3>, bool>(expression));
             return this;
         }
 
         public SugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, TResult>> expression)
         {
-            return new SugarQueryable<TResult>(_rows.Select(Joins.OverRow<JoinRow<T, T2, T3>, TResult>(expression)));
+            var rows = _rows;
+            return new SugarQueryable<TResult>(orderBy => Rows.Order(rows, orderBy).Select(Rows.OverRow<JoinRow<T, T2, T3>, TResult>(expression)));
         }
     }
 
@@ -158,8 +151,29 @@ namespace SqlSugar
         public T3 C { get; set; }
     }
 
-    internal static class Joins
+    internal static class Rows
     {
+        /// <summary>
+        /// Orders rows by SQL order text: comma-separated column names, each optionally followed by
+        /// asc or desc. Over joined rows a name is looked up in the first table, then the second...
+        /// </summary>
+        public static IQueryable<TRow> Order<TRow>(IQueryable<TRow> query, string orderBy)
+        {
+            var parts = (orderBy ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                var words = parts[i].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                var name = words[0].Split('.').Last().Trim('`');
+                var x = Expression.Parameter(typeof(TRow), "x");
+                var tables = typeof(TRow).Name.StartsWith("JoinRow") ? typeof(TRow).GetProperties().Select(p => (Expression)Expression.Property(x, p)) : new[] { (Expression)x };
+                var member = tables.First(t => t.Type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) != null);
+                var key = Expression.Lambda(Expression.PropertyOrField(member, name), x);
+                var method = (i == 0 ? "OrderBy" : "ThenBy") + (words.Length > 1 && words[1].Equals("desc", StringComparison.OrdinalIgnoreCase) ? "Descending" : "");
+                query = query.Provider.CreateQuery<TRow>(Expression.Call(typeof(Queryable), method, new[] { typeof(TRow), key.ReturnType }, query.Expression, Expression.Quote(key)));
+            }
+            return query;
+        }
+
         /// <summary>Reads `new object[] { JoinType.Inner, a.Id == b.Id, ... }` into (join type, condition) pairs.</summary>
         public static List<Tuple<SqlJoinType, Expression>> Read(LambdaExpression joinExpression)
         {

@@ -52,7 +52,7 @@ namespace SqlSugar
 
         public SugarQueryable<T, T2> Queryable<T, T2>(Expression<Func<T, T2, object[]>> joinExpression)
         {
-            var join = Joins.Read(joinExpression);
+            var join = Rows.Read(joinExpression);
             var rows = Table<T>().Join(Table<T2>(), join[0].Item1,
                 Expression.Lambda<Func<T, T2, bool>>(join[0].Item2, joinExpression.Parameters),
                 (a, b) => new JoinRow<T, T2> { A = a, B = b });
@@ -61,14 +61,14 @@ namespace SqlSugar
 
         public SugarQueryable<T, T2, T3> Queryable<T, T2, T3>(Expression<Func<T, T2, T3, object[]>> joinExpression)
         {
-            var join = Joins.Read(joinExpression);
+            var join = Rows.Read(joinExpression);
             var p = joinExpression.Parameters;
             var first = Table<T>().Join(Table<T2>(), join[0].Item1,
                 Expression.Lambda<Func<T, T2, bool>>(join[0].Item2, p[0], p[1]),
                 (a, b) => new JoinRow<T, T2> { A = a, B = b });
             // The second condition names all three tables: a and b become members of the first join's row.
             var row = Expression.Parameter(typeof(JoinRow<T, T2>), "ab");
-            var second = Joins.Replace(join[1].Item2, p, Expression.Property(row, "A"), Expression.Property(row, "B"), p[2]);
+            var second = Rows.Replace(join[1].Item2, p, Expression.Property(row, "A"), Expression.Property(row, "B"), p[2]);
             var rows = first.Join(Table<T3>(), join[1].Item1,
                 Expression.Lambda<Func<JoinRow<T, T2>, T3, bool>>(second, row, p[2]),
                 (ab, c) => new JoinRow<T, T2, T3> { A = ab.A, B = ab.B, C = c });
