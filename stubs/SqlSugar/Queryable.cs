@@ -165,8 +165,10 @@ namespace SqlSugar
                 var words = parts[i].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 var name = words[0].Split('.').Last().Trim('`');
                 var x = Expression.Parameter(typeof(TRow), "x");
-                var tables = typeof(TRow).Name.StartsWith("JoinRow") ? typeof(TRow).GetProperties().Select(p => (Expression)Expression.Property(x, p)) : new[] { (Expression)x };
-                var member = tables.First(t => t.Type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) != null);
+                var definition = typeof(TRow).IsGenericType ? typeof(TRow).GetGenericTypeDefinition() : null;
+                var tables = definition == typeof(JoinRow<,>) || definition == typeof(JoinRow<,,>) ? typeof(TRow).GetProperties().Select(p => (Expression)Expression.Property(x, p)) : new[] { (Expression)x };
+                var member = tables.FirstOrDefault(t => t.Type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) != null)
+                    ?? throw new ArgumentException("No column " + name + " to order by", nameof(orderBy));
                 var key = Expression.Lambda(Expression.PropertyOrField(member, name), x);
                 var method = (i == 0 ? "OrderBy" : "ThenBy") + (words.Length > 1 && words[1].Equals("desc", StringComparison.OrdinalIgnoreCase) ? "Descending" : "");
                 query = query.Provider.CreateQuery<TRow>(Expression.Call(typeof(Queryable), method, new[] { typeof(TRow), key.ReturnType }, query.Expression, Expression.Quote(key)));
