@@ -14,7 +14,7 @@ namespace DBLibrary.Tests
         [Fact]
         public async Task InitializationTable_BuildsTheDatabaseAllTablesAndBothViews()
         {
-            DBTable._tStaff.ExecuteSql("DROP DATABASE " + Appsettings.Get<ContextModel>("MySQL").Database);
+            _ = DBTable._tStaff.ExecuteSql("DROP DATABASE " + Appsettings.Get<ContextModel>("MySQL").Database);
             Assert.True(DBTable.InitializationTable());
             var tables = DBTable._tStaff.GetTableInfoList();
             foreach (var name in new[] { "authority", "device", "deviceRecord", "picture", "staff", "pc", "user", "cardConvert" })
