@@ -378,25 +378,6 @@ namespace Dahua.LConv
             MsgChannelArg?.Invoke(arg);
         }
 
-        internal void Subscribe(Delegate handler, bool add)
-        {
-            lock (Lock)
-            {
-                if (handler is ConnectArgDelegate c)
-                {
-                    if (add) ConnectArg += c; else ConnectArg -= c;
-                }
-                else if (handler is StreamArgDelegate s)
-                {
-                    if (add) StreamArg += s; else StreamArg -= s;
-                }
-                else if (handler is MsgChannelArgDelegate m)
-                {
-                    if (add) MsgChannelArg += m; else MsgChannelArg -= m;
-                }
-            }
-        }
-
         /// <summary>
         /// One feature: its kind, value and, by kind, range, increment or entries. Callers hold the
         /// camera's lock.
@@ -500,12 +481,12 @@ namespace Dahua.LConv
             m_camera = camera;
         }
 
-        public bool subscribeConnectArgs(ConnectArgDelegate handler) { m_camera.Subscribe(handler, true); return true; }
-        public bool unsubscribeConnectArgs(ConnectArgDelegate handler) { m_camera.Subscribe(handler, false); return true; }
-        public bool subscribeStreamArg(StreamArgDelegate handler) { m_camera.Subscribe(handler, true); return true; }
-        public bool unsubscribeStreamArg(StreamArgDelegate handler) { m_camera.Subscribe(handler, false); return true; }
-        public bool subscribeMsgChannelArg(MsgChannelArgDelegate handler) { m_camera.Subscribe(handler, true); return true; }
-        public bool unsubscribeMsgChannelArg(MsgChannelArgDelegate handler) { m_camera.Subscribe(handler, false); return true; }
+        public bool subscribeConnectArgs(ConnectArgDelegate handler) { m_camera.ConnectArg += handler; return true; }
+        public bool unsubscribeConnectArgs(ConnectArgDelegate handler) { m_camera.ConnectArg -= handler; return true; }
+        public bool subscribeStreamArg(StreamArgDelegate handler) { m_camera.StreamArg += handler; return true; }
+        public bool unsubscribeStreamArg(StreamArgDelegate handler) { m_camera.StreamArg -= handler; return true; }
+        public bool subscribeMsgChannelArg(MsgChannelArgDelegate handler) { m_camera.MsgChannelArg += handler; return true; }
+        public bool unsubscribeMsgChannelArg(MsgChannelArgDelegate handler) { m_camera.MsgChannelArg -= handler; return true; }
 
         public void Dispose()
         {
