@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Threading;
 using ThridLibray;
 
@@ -65,6 +68,10 @@ namespace CameraExample
                 if (camera.WaitForFrameTriggerReady(out frame, 1000))
                 {
                     Console.WriteLine("triggered block {0}: {1}x{2}, {3} bytes", frame.BlockID, frame.Width, frame.Height, frame.ImageSize);
+                    // Its 24-bit bitmap (decoded by the CLIDelegate stand-in), saved beside the example.
+                    string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "frame.bmp");
+                    using (Bitmap bitmap = frame.ToBitmap(true)) bitmap.Save(file, ImageFormat.Bmp);
+                    Console.WriteLine("saved {0}", file);
                 }
                 camera.StreamGrabber.Stop();
                 using (IEnumParameter trigger = p[ParametrizeNameSet.TriggerMode]) trigger.SetValue("Off");
