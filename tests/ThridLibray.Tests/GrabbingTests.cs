@@ -152,6 +152,8 @@ namespace ThridLibray.Tests
                     Assert.Equal(i, data.BlockID);
                     Assert.False(dev.WaitForFrameTriggerReady(out data, 50));
                 }
+                Set(dev, ParametrizeNameSet.TriggerMode, "Off");
+                Assert.False(dev.IsTriggerOn);
             }
         }
 
