@@ -109,7 +109,7 @@ namespace Dahua.LConv
             "E BlackLevelSelector All", "E BlackLevelAuto Off Continuous", "I BlackLevel 0 0 255 1",
             "E GainAuto Off Once Continuous", "F GainRaw 1 1 32", "F Gamma 1 0 4", "E BalanceRatioSelector Red Green Blue",
             "E BalanceWhiteAuto Off Once Continuous", "F BalanceRatio 1 0 16", "S DeviceUserID", "S DeviceSerialNumber",
-            "I Height 480 8 1536 2", "I Width 640 8 2048 4", "I OffsetX 0 0 2040 4", "I OffsetY 0 0 1528 2",
+            "I Height 480 8 1536 2", "I Width 640 8 2048 2", "I OffsetX 0 0 2040 4", "I OffsetY 0 0 1528 2",
             "E PixelFormat Mono8 BayerRG8 RGB8 BGR8", "B ReverseX False", "B ReverseY False",
             "I Brightness 50 0 100 1", "I Sharpness 0 0 100 1", "B SharpnessAuto False", "E SharpnessEnable Off On",
             "I Contrast 50 0 100 1", "I Hue 50 0 100 1", "I Saturation 50 0 100 1", "I Digitalshift 0 0 4 1",

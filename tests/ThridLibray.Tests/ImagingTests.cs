@@ -95,6 +95,26 @@ namespace ThridLibray.Tests
             return dst;
         }
 
+        [Fact]
+        public void ToBitmap_colour_keeps_whole_rows_where_gdi_pads_them()
+        {
+            // A BGR8 row of 10 pixels is 30 bytes, which GDI+ pads to 32.
+            using (IDevice dev = Enumerator.GetDeviceByKey(Enumerator.EnumerateDevices(DeviceType.DEVICE_TYPE_GIGE)[0].Key))
+            {
+                Assert.True(dev.Open());
+                using (IIntegraParameter p = dev.ParameterCollection[ParametrizeNameSet.ImageWidth]) Assert.True(p.SetValue(10));
+                using (IIntegraParameter p = dev.ParameterCollection[ParametrizeNameSet.ImageHeight]) Assert.True(p.SetValue(H));
+                using (IEnumParameter p = dev.ParameterCollection[ParametrizeNameSet.ImagePixelFormat]) Assert.True(p.SetValue("BGR8"));
+                using (IEnumParameter p = dev.ParameterCollection[ParametrizeNameSet.TriggerMode]) Assert.True(p.SetValue("Off"));
+                Assert.True(dev.StreamGrabber.Start(1, GrabStrategyEnum.grabStrartegySequential, GrabLoop.ProvidedByUser));
+                IGrabbedRawData shot;
+                Assert.True(dev.WaitForFrameTriggerReady(out shot, 1000));
+                dev.StreamGrabber.Stop();
+                dev.Close();
+                Assert.Equal(shot.Image, Pixels(shot.ToBitmap(true)));
+            }
+        }
+
         [Theory]
         [InlineData("Mono8")]
         [InlineData("RGB8")]
