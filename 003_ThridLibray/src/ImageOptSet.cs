@@ -21,11 +21,12 @@ namespace ThridLibray
 
             Rectangle SrcRect = new Rectangle(0, 0, src.Width, src.Height);
             Rectangle DstRect = new Rectangle(0, 0, width, height);
+            Bitmap bmp = null;
             try
             {
                 // Keeps the source pixel format; indexed formats make Graphics.FromImage throw,
-                // which results in null.
-                Bitmap bmp = new Bitmap(width, height, src.PixelFormat);
+                // which disposes the new bitmap and results in null.
+                bmp = new Bitmap(width, height, src.PixelFormat);
                 using (Graphics g = Graphics.FromImage(bmp))
                 {
                     g.Clear(Color.Black);
@@ -37,6 +38,7 @@ namespace ThridLibray
             }
             catch (Exception ex)
             {
+                bmp?.Dispose();
                 Catcher.Show(ex);
                 return null;
             }
