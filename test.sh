@@ -13,8 +13,8 @@ if [ ${#need[@]} -gt 0 ]; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
 fi
 
-# 001_DBLibrary's tests and example use MariaDB on 127.0.0.1:3306 with the account that
-# 001_DBLibrary/appsettings.json names; DBHelper creates the database and tables itself.
+# DBLibrary's tests and example use MariaDB on 127.0.0.1:3306 with the account that
+# DBLibrary/appsettings.json names; DBHelper creates the database and tables itself.
 if ! dpkg -s mariadb-server >/dev/null 2>&1; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y mariadb-server

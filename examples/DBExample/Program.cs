@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace DBExample
 {
     /// <summary>
-    /// Walks 001_DBLibrary through one round against the MariaDB that appsettings.json names:
+    /// Walks DBLibrary through one round against the MariaDB that appsettings.json names:
     /// tables, staff, a device and an authority, a page of staff, the authority view, an update
     /// and the deletes that leave the tables as they were.
     /// </summary>

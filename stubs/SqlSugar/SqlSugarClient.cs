@@ -1,5 +1,5 @@
 // Stands in for the SqlSugar ORM, which the package registry here does not serve: only the
-// members that 001_DBLibrary calls, handing the work to linq2db over MySqlConnector.
+// members that DBLibrary calls, handing the work to linq2db over MySqlConnector.
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for CLIDelegate.dll, the camera SDK's native image library, which 003_ThridLibray
+ * Stand-in for CLIDelegate.dll, the camera SDK's native image library, which ThridLibray
  * calls by DllImport("CLIDelegate.dll") (RGBFactory, RotateFactory, ImageBox). Built into
  * libCLIDelegate.so, the name Mono resolves that import to. Only the functions the public
  * classes reach, written from their callers:

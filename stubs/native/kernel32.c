@@ -1,5 +1,5 @@
 /*
- * Stand-in for the three kernel32 memory routines 003_ThridLibray imports (Memory.cs by
+ * Stand-in for the three kernel32 memory routines ThridLibray imports (Memory.cs by
  * DllImport("kernel32"), BmpFactory.cs by DllImport("kernel32.dll")): built into libkernel32.so,
  * the name Mono resolves both to. Lengths are the callers' 32-bit ints; a negative one does
  * nothing. RtlFillMemory takes (destination, length, value), in that order.
