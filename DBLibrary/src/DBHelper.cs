@@ -127,8 +127,8 @@ namespace DBLibrary
             #region 人脸表视图
             // This is an inner join on StaffId. Staff with no picture row are left out, and staff
             // with several picture rows appear once per picture.
-            var sql2 = @"CREATE OR REPLACE VIEW 492db_v_staff AS select 492db_t_staff.IdentityNumber AS IdentityNumber,492db_t_staff.UpdateTime AS UpdateTime,492db_t_staff.Enable AS Enable,492db_t_staff.StaffCardNumber AS StaffCardNumber,492db_t_staff.StaffNumber AS StaffNumber,492db_t_staff.Age AS Age,492db_t_staff.Sex AS Sex,492db_t_staff.StaffId AS StaffId,492db_t_picture.FacePicture AS FacePicture,492db_t_staff.StaffName AS StaffName,492db_t_staff.RoleName AS RoleName,492db_t_staff.DepartmentName AS DepartmentName from(492db_t_staff join 492db_t_picture on((492db_t_staff.StaffId = 492db_t_picture.StaffId)))";
-            if (dbType == DbType.MySql) db.Ado.ExecuteCommand(sql2);
+            var staffViewSql = @"CREATE OR REPLACE VIEW 492db_v_staff AS select 492db_t_staff.IdentityNumber AS IdentityNumber,492db_t_staff.UpdateTime AS UpdateTime,492db_t_staff.Enable AS Enable,492db_t_staff.StaffCardNumber AS StaffCardNumber,492db_t_staff.StaffNumber AS StaffNumber,492db_t_staff.Age AS Age,492db_t_staff.Sex AS Sex,492db_t_staff.StaffId AS StaffId,492db_t_picture.FacePicture AS FacePicture,492db_t_staff.StaffName AS StaffName,492db_t_staff.RoleName AS RoleName,492db_t_staff.DepartmentName AS DepartmentName from(492db_t_staff join 492db_t_picture on((492db_t_staff.StaffId = 492db_t_picture.StaffId)))";
+            if (dbType == DbType.MySql) db.Ado.ExecuteCommand(staffViewSql);
             #endregion
 
             return db;
@@ -151,9 +151,8 @@ namespace DBLibrary
         /// <returns>List</returns>
         public List<string> GetTableInfoList()
         {
-            var tableInfoList = _db.DbMaintenance.GetTableInfoList();
             // Only the table names are kept from the table information the library returns.
-            return tableInfoList.Select(x => x.Name).ToList();
+            return _db.DbMaintenance.GetTableInfoList().Select(x => x.Name).ToList();
         }
 
 
@@ -264,8 +263,8 @@ namespace DBLibrary
         /// <returns>List</returns>
         public Task<List<TEntity>> ExecuteSql(string strSql, SugarParameter[] parameters = null)
         {
-            var entities = _db.Ado.GetDataTable(strSql, parameters);
-            return Task.FromResult(_db.Utilities.DataTableToList<TEntity>(entities));
+            var dataTable = _db.Ado.GetDataTable(strSql, parameters);
+            return Task.FromResult(_db.Utilities.DataTableToList<TEntity>(dataTable));
         }
 
         /// <summary>
@@ -286,11 +285,9 @@ namespace DBLibrary
         /// <returns></returns>
         public async Task<int> Add(TEntity entity)
         {
-            var insert = _db.Insertable(entity);
-
             // This returns the identity value generated for the new row, not the affected row
             // count. TEntity therefore needs an identity column.
-            return await insert.ExecuteReturnIdentityAsync();
+            return await _db.Insertable(entity).ExecuteReturnIdentityAsync();
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace DBLibrary
         public static bool InitializationTable()
         {
 
-            bool r = true;
+            bool success = true;
             try
             {
 
@@ -44,13 +44,13 @@ namespace DBLibrary
             }
             catch(Exception x)
             {
-                r = false;
+                success = false;
 
                 // Logs the message and the stack trace joined into one string.
                 TraceDebugInfo.TraceOuPut(EN_WARN_LEVEL.ERROR, "错误消息：" + x.Message + "错误堆栈：" + x.StackTrace, true);
             }
 
-            return r;
+            return success;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace DBLibrary
         public static bool ReSetInitializationTable()
         {
 
-            bool r = true;
+            bool success = true;
             try
             {
 
@@ -94,11 +94,11 @@ namespace DBLibrary
             }
             catch (Exception x)
             {
-                r = false;
+                success = false;
                 TraceDebugInfo.TraceOuPut(EN_WARN_LEVEL.ERROR, "错误消息：" + x.Message + "错误堆栈：" + x.StackTrace, true);
             }
 
-            return r;
+            return success;
         }
 
     }
