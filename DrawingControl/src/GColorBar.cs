@@ -46,7 +46,7 @@ namespace DrawingControl
             for (int i = 0; i < this.Colors.Count; i++)
             {
                 // Offsets run from 0 to 1: three colours sit at 0, 0.5 and 1.
-                GradientStop gs = new GradientStop(this.Colors[i], (double)i / (double)(this.Colors.Count - 1));
+                GradientStop gs = new GradientStop(this.Colors[i], (double)i / (this.Colors.Count - 1));
                 ((LinearGradientBrush)lg).GradientStops.Add(gs);
             }
 

@@ -132,11 +132,11 @@ namespace DrawingControl
 
             if (pe.ExtendType == PointExtendType.Rotate)
             {
-                var n1 = this.extendPoints[extendPoints.Count - 1].P;
+                var handlePoint = this.extendPoints[extendPoints.Count - 1].P;
                 // Adds the signed angle swept by the rotate handle about the centre. The result is
                 // not wrapped into ±π, so a drag across the left axis can add about 2π in one
                 // step.
-                Rotation += this.GetRotation(rotateCenter, n1, n1+v);
+                Rotation += this.GetRotation(rotateCenter, handlePoint, handlePoint+v);
                 CreateExtendPoint();
                 return;
             }
@@ -185,8 +185,7 @@ namespace DrawingControl
 
             // Raw difference of Atan2 values in radians, range (-2π, 2π); there is no wrap into ±π
             // as in the other shapes.
-            double j = Math.Atan2(disac_Y, disac_X) - Math.Atan2(disab_Y, disab_X);
-            return j;
+            return Math.Atan2(disac_Y, disac_X) - Math.Atan2(disab_Y, disab_X);
         }
 
         private Point GetAfterRotate(Point p)

@@ -117,7 +117,6 @@ namespace DrawingControl
             {
                 // Handle indices below rely on CreateExtendPoint's order: left, right, top,
                 // bottom, rotate.
-                double degree = 0;
                 double dis = 0;
                 Point p;
                 switch (pe.ExtendType)
@@ -163,8 +162,7 @@ namespace DrawingControl
                         p = this.extendPoints[4].P;
                         // Degree delta wrapped into [-180, 180], so crossing the ±180° line does
                         // not make the box jump a full turn.
-                        degree = this.GetRotation(center, p, p + v);
-                        startAngle += degree;
+                        startAngle += this.GetRotation(center, p, p + v);
                         break;
                 }
                 
@@ -251,12 +249,12 @@ namespace DrawingControl
             double disac_Y = C.Y - A.Y;
 
             // Wrap to [-180, 180] keeps one step from turning a small drag into ±360°.
-            double j = (Math.Atan2(disac_Y, disac_X) - Math.Atan2(disab_Y, disab_X)) * 180.0 / Math.PI;
+            double degrees = (Math.Atan2(disac_Y, disac_X) - Math.Atan2(disab_Y, disab_X)) * 180.0 / Math.PI;
 
-            if (j < -180) j += 360;
-            if (j > 180) j -= 360;
+            if (degrees < -180) degrees += 360;
+            if (degrees > 180) degrees -= 360;
 
-            return j;
+            return degrees;
         }
     }
 }

@@ -57,9 +57,9 @@ namespace DrawingControl
                 var start2 = r2.Transform(end);
                 var end2 = r2.Transform(start);
 
-                PathGeometry p1 = new PathGeometry();
+                PathGeometry path = new PathGeometry();
 
-                p1.FillRule = FillRule.Nonzero;
+                path.FillRule = FillRule.Nonzero;
 
                 var figure1 = new PathFigure();
                 figure1.StartPoint = start1;
@@ -67,15 +67,15 @@ namespace DrawingControl
                 // Outer edge runs clockwise from the start ray to the end ray; the inner edge
                 // below comes back counterclockwise to close the band.
                 figure1.Segments.Add(new ArcSegment(start2, new Size(maxRadius, maxRadius), 0, largeArc, SweepDirection.Clockwise, true));
-                p1.Figures.Add(figure1);
+                path.Figures.Add(figure1);
 
                 figure1.Segments.Add(new LineSegment(end2, true));
                 figure1.Segments.Add(new ArcSegment(start1, new Size(minRadius, minRadius), 0, largeArc, SweepDirection.Counterclockwise, true));
                 // The same figure object is added a second time, after it already holds all four
                 // segments.
-                p1.Figures.Add(figure1);
+                path.Figures.Add(figure1);
 
-                dc.DrawGeometry(Brushes.Transparent, p, p1);
+                dc.DrawGeometry(Brushes.Transparent, p, path);
 
                 foreach (var item in this.extendPoints)
                 {
@@ -199,50 +199,50 @@ namespace DrawingControl
             end.X += maxRadius;
 
             #region 右侧控制点位置
-            Point left = center;
+            Point bandMiddle = center;
             // Sweep handles sit halfway across the band; radius handles and rotate handle sit on
             // the middle ray of the sweep.
-            left.X = (start.X + end.X) / 2;
-            Point right = center;
+            bandMiddle.X = (start.X + end.X) / 2;
+            Point rotate = center;
             // Rotate handle is 10 units outside the outer radius.
-            right.X = end.X + 10;
+            rotate.X = end.X + 10;
             #endregion
 
             RotateTransform left_RT = new RotateTransform(startAngle, center.X, center.Y);
             RotateTransform right_RT = new RotateTransform(startAngle + sweepAngle, center.X, center.Y);
             RotateTransform point_RT = new RotateTransform(startAngle + sweepAngle / 2, center.X, center.Y);
 
-            var ls1 = left_RT.Transform(left);
-            var ls2 = right_RT.Transform(left);
-            var ls3 = point_RT.Transform(start);
-            var ls4 = point_RT.Transform(end);
-            var ls5 = point_RT.Transform(right);
+            var leftPos = left_RT.Transform(bandMiddle);
+            var rightPos = right_RT.Transform(bandMiddle);
+            var minRadiusPos = point_RT.Transform(start);
+            var maxRadiusPos = point_RT.Transform(end);
+            var rotatePos = point_RT.Transform(rotate);
 
             // Order matters: SetTransform reads handles by index 0 to 4.
             HTPBase pe;
             //"左控制点"
             pe = new HTPRect() { ExtendType = PointExtendType.ResizeLeft };
-            pe.P = ls1;
+            pe.P = leftPos;
             extendPoints.Add(pe);
 
             //"右控制点"
             pe = new HTPRect() { ExtendType = PointExtendType.ResizeRight };
-            pe.P = ls2;
+            pe.P = rightPos;
             extendPoints.Add(pe);
 
             //"最大半径控制点"
             pe = new HTPRect() { ExtendType = PointExtendType.ResizeTop };
-            pe.P = ls4;
+            pe.P = maxRadiusPos;
             extendPoints.Add(pe);
 
             //"最小半径控制点"
             pe = new HTPRect() { ExtendType = PointExtendType.ResizeBottom };
-            pe.P = ls3;
+            pe.P = minRadiusPos;
             extendPoints.Add(pe);
 
             //"旋转控制点"
             pe = new HTPPoint() { ExtendType = PointExtendType.Rotate };
-            pe.P = ls5;
+            pe.P = rotatePos;
             extendPoints.Add(pe);
         }
 
@@ -266,12 +266,12 @@ namespace DrawingControl
             double disac_X = C.X - A.X;
             double disac_Y = C.Y - A.Y;
 
-            double j = (Math.Atan2(disac_Y, disac_X) - Math.Atan2(disab_Y, disab_X)) * 180.0 / Math.PI;
+            double degrees = (Math.Atan2(disac_Y, disac_X) - Math.Atan2(disab_Y, disab_X)) * 180.0 / Math.PI;
 
-            if (j < -180) j += 360;
-            if (j > 180) j -= 360;
+            if (degrees < -180) degrees += 360;
+            if (degrees > 180) degrees -= 360;
 
-            return j;
+            return degrees;
         }
     }
 }

@@ -158,7 +158,7 @@ namespace DrawingControl
             this.Scale = scale;
             this.Rotation = rotation;
 
-            PathGeometry p1 = new PathGeometry();
+            PathGeometry path = new PathGeometry();
             PathFigure f = new PathFigure();
             f.IsClosed = true;
             f.StartPoint = P;
@@ -167,11 +167,11 @@ namespace DrawingControl
             // P.
             f.Segments.Add(new LineSegment(new Point(P.X + Size * Scale, P.Y), true));
             f.Segments.Add(new LineSegment(new Point(P.X, P.Y + Size * Scale), true));
-            p1.Figures.Add(f);
+            path.Figures.Add(f);
 
             RotateTransform rotateTransform = new RotateTransform(Rotation, P.X, P.Y);
-            p1.Transform = rotateTransform;
-            return p1;
+            path.Transform = rotateTransform;
+            return path;
         }
 
         public override bool HitTest(Point p)

@@ -186,26 +186,26 @@ namespace DrawingControl
                 imgHeight = height;
             }
             //image/view缩放尺度
-            var dx = imgWidth / width;
-            var dy = imgHeight / height;
-            if (dx > dy)  //Y方向有留白
+            var rx = imgWidth / width;
+            var ry = imgHeight / height;
+            if (rx > ry)  //Y方向有留白
             {
-                currentScale = 1.0 / dx;
+                currentScale = 1.0 / rx;
                 st.ScaleX = currentScale;
                 st.ScaleY = currentScale;
 
                 Vector offset = new System.Windows.Vector();
-                offset.Y = (height - imgHeight / dx) / 2.0;
+                offset.Y = (height - imgHeight / rx) / 2.0;
                 ViewPortMove(offset);
             }
             else       //X方向有留白
             {
-                currentScale = 1.0 / dy;
+                currentScale = 1.0 / ry;
                 st.ScaleX = currentScale;
                 st.ScaleY = currentScale;
 
                 Vector offset = new System.Windows.Vector();
-                offset.X = (width - imgWidth / dy) / 2.0;
+                offset.X = (width - imgWidth / ry) / 2.0;
                 ViewPortMove(offset);
             }
         }
@@ -254,13 +254,13 @@ namespace DrawingControl
             // Each step multiplies the scale by 1.1. tt is divided by the same factor, then
             // shifted by center/1.1 - center. Example: center.X = 110 and tt.X = 0 give tt.X =
             // -10.
-            Point countPoint = new Point(center.X / 1.1, center.Y / 1.1);
+            Point scaledCenter = new Point(center.X / 1.1, center.Y / 1.1);
             currentScale *= 1.1;
             st.ScaleX = currentScale;
             st.ScaleY = currentScale;
             //比例缩放，当前图像坐标不跑偏
             tt.X /= 1.1; tt.Y /= 1.1;
-            Vector offset = countPoint - center;
+            Vector offset = scaledCenter - center;
             tt.X += offset.X; tt.Y += offset.Y;
         }
         //缩小图像
@@ -268,13 +268,13 @@ namespace DrawingControl
         {
             // This is the exact inverse of ZoomIn's step. Example: center.X = 100 and tt.X = 0
             // give tt.X = +10.
-            Point countPoint = new Point(center.X * 1.1, center.Y * 1.1);
+            Point scaledCenter = new Point(center.X * 1.1, center.Y * 1.1);
             currentScale /= 1.1;
             st.ScaleX = currentScale;
             st.ScaleY = currentScale;
 
             tt.X *= 1.1; tt.Y *= 1.1;
-            Vector offset = countPoint - center;
+            Vector offset = scaledCenter - center;
             tt.X += offset.X; tt.Y += offset.Y;
         }
         //视口移动
@@ -292,14 +292,14 @@ namespace DrawingControl
         //判断是否不是顶层或背景层的Visual
         public bool HitNotTopAndBack(DrawingVisual hit)
         {
-            bool isHit = false;
+            bool isMiddle = false;
             int index = lstVisual.IndexOf(hit);
             // An index of -1 (not a child) fails this test, since backCount is never negative.
             if (index >= backCount && index < lstVisual.Count - topCount)
             {
-                isHit = true;
+                isMiddle = true;
             }
-            return isHit;
+            return isMiddle;
         }
         //判断该点是否在Visual上，命中区域为1X1
         public bool IsHitVisual(Point point)
@@ -311,8 +311,8 @@ namespace DrawingControl
             // The probe is a circle of radius 1 around the point, in canvas coordinates.
             EllipseGeometry geo = new EllipseGeometry(point, 1, 1);
             GeometryHitTestParameters param = new GeometryHitTestParameters(geo);
-            HitTestResultCallback res = new HitTestResultCallback(IsHitTestCallback);
-            VisualTreeHelper.HitTest(this, null, res, param);
+            HitTestResultCallback callback = new HitTestResultCallback(IsHitTestCallback);
+            VisualTreeHelper.HitTest(this, null, callback, param);
             return isHit;
         }
         private HitTestResultBehavior IsHitTestCallback(HitTestResult result)
@@ -338,8 +338,8 @@ namespace DrawingControl
             hits.Clear();
             EllipseGeometry geo = new EllipseGeometry(point, 1, 1);
             GeometryHitTestParameters param = new GeometryHitTestParameters(geo);
-            HitTestResultCallback res = new HitTestResultCallback(HitTestOneCallback);
-            VisualTreeHelper.HitTest(this, null, res, param);
+            HitTestResultCallback callback = new HitTestResultCallback(HitTestOneCallback);
+            VisualTreeHelper.HitTest(this, null, callback, param);
         }
         //命中图元的回调接口，接受HitTest返回的结果
         private HitTestResultBehavior HitTestOneCallback(HitTestResult result)
@@ -362,8 +362,8 @@ namespace DrawingControl
             hits.Clear();
             RectangleGeometry geo = new RectangleGeometry(rect);
             GeometryHitTestParameters param = new GeometryHitTestParameters(geo);
-            HitTestResultCallback res = new HitTestResultCallback(HitTestCallback);
-            VisualTreeHelper.HitTest(this, null, res, param);
+            HitTestResultCallback callback = new HitTestResultCallback(HitTestCallback);
+            VisualTreeHelper.HitTest(this, null, callback, param);
         }
         //命中图元的回调接口，接受HitTest返回的结果
         private HitTestResultBehavior HitTestCallback(HitTestResult result)
@@ -412,12 +412,12 @@ namespace DrawingControl
             hits.Clear();
             RectangleGeometry geo = new RectangleGeometry(rect);
             GeometryHitTestParameters param = new GeometryHitTestParameters(geo);
-            HitTestResultCallback res = new HitTestResultCallback(HitTestCallback);
+            HitTestResultCallback callback = new HitTestResultCallback(HitTestCallback);
             // Only middle-band Visuals are tested. The shared callback applies the same band check
             // and intersection rules as FindHitVisuals.
             for (int i = backCount; i < lstVisual.Count - topCount; i++)
             {
-                (lstVisual[i] as DrawingVisual).HitTest(null, res, param);
+                (lstVisual[i] as DrawingVisual).HitTest(null, callback, param);
             }
         }
         //绘图层：显示图像
