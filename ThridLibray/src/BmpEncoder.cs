@@ -17,7 +17,7 @@ namespace ThridLibray
         /// <summary>
         /// Maps color to the 32-bit type and mono to the 8-bit grey type.
         /// </summary>
-        static ImageType getFromat(bool color)
+        static ImageType getFormat(bool color)
         {
             return color ? ImageType.IT_BMP_32 : ImageType.IT_BMP_8_GAY;
         }
@@ -30,9 +30,9 @@ namespace ThridLibray
                 uint nBmp = 0;
                 // A null output pointer asks only for the needed byte count in nBmp, which sizes
                 // the buffer allocated below.
-                BmpEncode(IntPtr.Zero, out nBmp, pSrc, width, height, getFromat(color));
+                BmpEncode(IntPtr.Zero, out nBmp, pSrc, width, height, getFormat(color));
                 IntPtr pBmp = Marshal.AllocHGlobal((int)nBmp);
-                BmpEncode(pBmp, out nBmp, pSrc, width, height, getFromat(color));
+                BmpEncode(pBmp, out nBmp, pSrc, width, height, getFormat(color));
 
                 byte[] buffer = new byte[nBmp];
                 Marshal.Copy(pBmp, buffer, 0, (int)nBmp);

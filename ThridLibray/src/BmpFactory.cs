@@ -18,7 +18,7 @@ namespace ThridLibray
         [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory", CharSet = CharSet.Ansi)]
         internal static extern void CopyMemory(IntPtr pDst, IntPtr pSrc, int len);
 
-        static PixelFormat GetFromat(bool color)
+        static PixelFormat GetFormat(bool color)
         {
             return color ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed;
         }
@@ -38,7 +38,7 @@ namespace ThridLibray
         /// </summary>
         static bool IsCompatible(Bitmap bitmap, int width, int height, bool color)
         {
-            return bitmap != null && bitmap.Height == height && bitmap.Width == width && bitmap.PixelFormat == GetFromat(color);
+            return bitmap != null && bitmap.Height == height && bitmap.Width == width && bitmap.PixelFormat == GetFormat(color);
         }
 
         static void CreateBitmap(out Bitmap bitmap, int width, int height, bool color)
@@ -46,7 +46,7 @@ namespace ThridLibray
             bitmap = null;
             try
             {
-                bitmap = new Bitmap(width, height, GetFromat(color));
+                bitmap = new Bitmap(width, height, GetFormat(color));
                 // A new 8bpp indexed bitmap needs a grey palette, one entry per level from 0 to
                 // 255, or it will not show as greyscale.
                 if (bitmap.PixelFormat == PixelFormat.Format8bppIndexed)

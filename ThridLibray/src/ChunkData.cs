@@ -11,15 +11,15 @@ namespace ThridLibray
         {
             get
             {
-                return (uint)m_oChunDataList.Count;
+                return (uint)m_oChunkDataList.Count;
             }
         }
 
         public virtual bool GetChunkIdByIndex(uint nIndex, ref uint nChunkID)
         {
-            if (m_oChunDataList.ContainsKey(nIndex))
+            if (m_oChunkDataList.ContainsKey(nIndex))
             {
-                nChunkID = m_oChunDataList[nIndex].ChunkID;
+                nChunkID = m_oChunkDataList[nIndex].ChunkID;
                 return true;
             }
             return false;
@@ -27,10 +27,10 @@ namespace ThridLibray
 
         public virtual bool GetChunkDataByIndex(uint nIndex, ref uint nChunkID, ref List<string> oChunkList)
         {
-            if (m_oChunDataList.ContainsKey(nIndex))
+            if (m_oChunkDataList.ContainsKey(nIndex))
             {
-                nChunkID = m_oChunDataList[nIndex].ChunkID;
-                oChunkList = m_oChunDataList[nIndex].ParamNames;
+                nChunkID = m_oChunkDataList[nIndex].ChunkID;
+                oChunkList = m_oChunkDataList[nIndex].ParamNames;
                 return true;
             }
             return false;
@@ -40,7 +40,7 @@ namespace ThridLibray
         {
             bool bRet = false;
             // Walks the stored entries, whatever their indices.
-            foreach (ChunkDataMeta oMeta in m_oChunDataList.Values)
+            foreach (ChunkDataMeta oMeta in m_oChunkDataList.Values)
             {
                 if (oMeta.ChunkID == nChunkID)
                 {
@@ -59,22 +59,22 @@ namespace ThridLibray
         /// </summary>
         public bool SetChunkData(uint nIndex, uint nChunkID, List<string> paramNames)
         {
-            if (m_oChunDataList.ContainsKey(nIndex))
+            if (m_oChunkDataList.ContainsKey(nIndex))
             {
-                m_oChunDataList[nIndex].ChunkID = nChunkID;
-                m_oChunDataList[nIndex].ParamNames = paramNames;
+                m_oChunkDataList[nIndex].ChunkID = nChunkID;
+                m_oChunkDataList[nIndex].ParamNames = paramNames;
             }
             else
             {
                 ChunkDataMeta oMeta = new ChunkDataMeta();
                 oMeta.ChunkID = nChunkID;
                 oMeta.ParamNames = paramNames;
-                m_oChunDataList.Add(nIndex, oMeta);
+                m_oChunkDataList.Add(nIndex, oMeta);
             }
             return true;
         }
 
-        Dictionary<uint, ChunkDataMeta> m_oChunDataList = new Dictionary<uint, ChunkDataMeta>();
+        Dictionary<uint, ChunkDataMeta> m_oChunkDataList = new Dictionary<uint, ChunkDataMeta>();
     }
 
     class ChunkDataMeta

@@ -20,79 +20,79 @@ namespace ThridLibray
 
         public virtual Double GetMaximum()
         {
-            Double n = Convert.ToDouble(0);
+            Double result = Convert.ToDouble(0);
             try
             {
                 if (m_node == null)
-                    return n;
+                    return result;
                 // The SDK fills a boxed ValueType by ref, so it is seeded with a boxed Double and
                 // converted back after the call.
-                ValueType nDes = Convert.ToDouble(0);
-                m_node.getMaxVal(ref nDes);
-                n = Convert.ToDouble(nDes);
-                return n;
+                ValueType boxed = Convert.ToDouble(0);
+                m_node.getMaxVal(ref boxed);
+                result = Convert.ToDouble(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
         public virtual Double GetMinimum()
         {
-            Double n = Convert.ToDouble(0);
+            Double result = Convert.ToDouble(0);
             try
             {
                 if (m_node == null)
-                    return n;
-                ValueType nDes = Convert.ToDouble(0);
-                m_node.getMinVal(ref nDes);
-                n = Convert.ToDouble(nDes);
-                return n;
+                    return result;
+                ValueType boxed = Convert.ToDouble(0);
+                m_node.getMinVal(ref boxed);
+                result = Convert.ToDouble(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
         public virtual Double GetIncrement()
         {
-            Double n = Convert.ToDouble(0);
+            Double result = Convert.ToDouble(0);
             try
             {
                 if (m_node == null)
-                    return n;
-                ValueType nDes = Convert.ToDouble(0);
-                m_node.getIncrement(ref nDes);
-                n = Convert.ToDouble(nDes);
-                return n;
+                    return result;
+                ValueType boxed = Convert.ToDouble(0);
+                m_node.getIncrement(ref boxed);
+                result = Convert.ToDouble(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
         public virtual Double GetValue()
         {
-            Double n = Convert.ToDouble(0);
+            Double result = Convert.ToDouble(0);
             try
             {
                 if (m_node == null)
-                    return n;
-                ValueType nDes = Convert.ToDouble(0);
-                m_node.getValue(ref nDes);
-                n = Convert.ToDouble(nDes);
-                return n;
+                    return result;
+                ValueType boxed = Convert.ToDouble(0);
+                m_node.getValue(ref boxed);
+                result = Convert.ToDouble(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
@@ -104,7 +104,7 @@ namespace ThridLibray
         {
             try
             {
-                if (m_node != (CLC_DoubleNode)null)
+                if (m_node != null)
                 {
                     return m_node.setValue(value);
                 }
@@ -124,7 +124,7 @@ namespace ThridLibray
         /// </summary>
         public virtual void Dispose()
         {
-            if (m_node != (CLC_DoubleNode)null)
+            if (m_node != null)
             {
                 m_node.Dispose();
                 m_node = null;

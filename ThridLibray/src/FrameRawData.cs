@@ -38,14 +38,14 @@ namespace ThridLibray
                 // leaves the chunk set empty.
                 UInt32 nChunkDataCount = m_frame.getChunkCount();
                 {
-                    UInt32 nActualChunk = 0;
+                    UInt32 nChunkID = 0;
                     for (UInt32 i = 0; i < nChunkDataCount; i++)
                     {
-                        List<string> tchunkData = new List<string>();
-                        // nActualChunk is written by the native call through its address, and its
+                        List<string> paramNames = new List<string>();
+                        // nChunkID is written by the native call through its address, and its
                         // value for index i is stored together with that index's strings.
-                        m_frame.getChunkDataByIndex(i, &nActualChunk, ref tchunkData);
-                        oChunkData.SetChunkData(i, nActualChunk, tchunkData);
+                        m_frame.getChunkDataByIndex(i, &nChunkID, ref paramNames);
+                        oChunkData.SetChunkData(i, nChunkID, paramNames);
                     }
                 }
                 return new GrabbedRawData

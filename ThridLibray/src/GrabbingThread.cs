@@ -81,12 +81,12 @@ namespace ThridLibray
             ChunkData oChunkData = new ChunkData();
             UInt32 chunkDataCount = frame.getChunkCount();
             {
-                UInt32 nActualChunk = 0;
+                UInt32 nChunkID = 0;
                 for (UInt32 i = 0; i < chunkDataCount; i++)
                 {
-                    List<string> tchunkData = new List<string>();
-                    frame.getChunkDataByIndex(i, &nActualChunk, ref tchunkData);
-                    oChunkData.SetChunkData(i, nActualChunk, tchunkData);
+                    List<string> paramNames = new List<string>();
+                    frame.getChunkDataByIndex(i, &nChunkID, ref paramNames);
+                    oChunkData.SetChunkData(i, nChunkID, paramNames);
                 }
             }
 

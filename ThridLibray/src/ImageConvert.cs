@@ -35,12 +35,12 @@ namespace ThridLibray
         IntPtr[] pData;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         int[] stride;
-        public ImgConvertInputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, Int32[] ide)
+        public ImgConvertInputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, Int32[] strides)
         {
             // The arrays are copied, so the caller can change or reuse its arrays after building
             // this.
             pData = data.Clone() as IntPtr[];
-            stride = ide.Clone() as int[];
+            stride = strides.Clone() as int[];
         }
     }
     [Serializable]
@@ -51,10 +51,10 @@ namespace ThridLibray
         IntPtr[] pData;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         int[] stride;
-        public ImgConvertOutputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, Int32[] ide)
+        public ImgConvertOutputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, Int32[] strides)
         {
             pData = data.Clone() as IntPtr[];
-            stride = ide.Clone() as int[];
+            stride = strides.Clone() as int[];
         }
     }
     /// <summary>

@@ -96,11 +96,11 @@ namespace ThridLibray
         /// </summary>
         public static Bitmap ReduceDomain(Bitmap src, Point center, int width, int height)
         {
-            int new_wdith = center.X > (width >> 1) ? width : center.X << 1;
+            int new_width = center.X > (width >> 1) ? width : center.X << 1;
             int new_height = center.Y > (height >> 1) ? height : center.Y << 1;
-            int new_left = center.X - (new_wdith >> 1);
+            int new_left = center.X - (new_width >> 1);
             int new_top = center.Y - (new_height >> 1);
-            return ReduceDomain(src, new Rectangle(new_left, new_top, new_wdith, new_height));
+            return ReduceDomain(src, new Rectangle(new_left, new_top, new_width, new_height));
         }
     }
 }

@@ -20,79 +20,79 @@ namespace ThridLibray
 
         public virtual Int64 GetMaximum()
         {
-            Int64 n = Convert.ToInt64(0);
+            Int64 result = Convert.ToInt64(0);
             try
             {
                 if (m_node == null)
-                    return n;
+                    return result;
                 // The SDK fills a boxed ValueType by ref, so it is seeded with a boxed Int64 and
                 // converted back after the call.
-                ValueType nDes = Convert.ToInt64(0);
-                m_node.getMaxVal(ref nDes);
-                n = Convert.ToInt64(nDes);
-                return n;
+                ValueType boxed = Convert.ToInt64(0);
+                m_node.getMaxVal(ref boxed);
+                result = Convert.ToInt64(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
         public virtual Int64 GetMinimum()
         {
-            Int64 n = Convert.ToInt64(0);
+            Int64 result = Convert.ToInt64(0);
             try
             {
                 if (m_node == null)
-                    return n;
-                ValueType nDes = Convert.ToInt64(0);
-                m_node.getMinVal(ref nDes);
-                n = Convert.ToInt64(nDes);
-                return n;
+                    return result;
+                ValueType boxed = Convert.ToInt64(0);
+                m_node.getMinVal(ref boxed);
+                result = Convert.ToInt64(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
         public virtual Int64 GetIncrement()
         {
-            Int64 n = Convert.ToInt64(0);
+            Int64 result = Convert.ToInt64(0);
             try
             {
                 if (m_node == null)
-                    return n;
-                ValueType nDes = Convert.ToInt64(0);
-                m_node.getIncrement(ref nDes);
-                n = Convert.ToInt64(nDes);
-                return n;
+                    return result;
+                ValueType boxed = Convert.ToInt64(0);
+                m_node.getIncrement(ref boxed);
+                result = Convert.ToInt64(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
         public virtual Int64 GetValue()
         {
-            Int64 n = Convert.ToInt64(0);
+            Int64 result = Convert.ToInt64(0);
             try
             {
                 if (m_node == null)
-                    return n;
-                ValueType nDes = Convert.ToInt64(0);
-                m_node.getValue(ref nDes);
-                n = Convert.ToInt64(nDes);
-                return n;
+                    return result;
+                ValueType boxed = Convert.ToInt64(0);
+                m_node.getValue(ref boxed);
+                result = Convert.ToInt64(boxed);
+                return result;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return n;
+                return result;
             }
         }
 
@@ -104,7 +104,7 @@ namespace ThridLibray
         {
             try
             {
-                if (m_node != (CLC_IntNode)null)
+                if (m_node != null)
                 {
                     return m_node.setValue(value);
                 }
@@ -124,7 +124,7 @@ namespace ThridLibray
         /// </summary>
         public virtual void Dispose()
         {
-            if (m_node != (CLC_IntNode)null)
+            if (m_node != null)
             {
                 m_node.Dispose();
                 m_node = null;

@@ -128,35 +128,35 @@ namespace ThridLibray
         /// </summary>
         private string GetFileName(DateTime now)
         {
-            string str = string.Empty;
+            string format = string.Empty;
 
             switch (_Type)
             {
                 case LogType.Daily:
                     _TimeSign = new DateTime(now.Year, now.Month, now.Day);
                     _TimeSign = _TimeSign.AddDays(1);
-                    str = "yyyy-MM-dd'.log'";
+                    format = "yyyy-MM-dd'.log'";
                     break;
                 // Weekly files are named after their first day and roll 7 days later, not on a
                 // calendar week boundary.
                 case LogType.Weekly:
                     _TimeSign = new DateTime(now.Year, now.Month, now.Day);
                     _TimeSign = _TimeSign.AddDays(7);
-                    str = "yyyy-MM-dd'.log'";
+                    format = "yyyy-MM-dd'.log'";
                     break;
                 case LogType.Monthly:
                     _TimeSign = new DateTime(now.Year, now.Month, 1);
                     _TimeSign = _TimeSign.AddMonths(1);
-                    str = "yyyy-MM'.log'";
+                    format = "yyyy-MM'.log'";
                     break;
                 case LogType.Annually:
                     _TimeSign = new DateTime(now.Year, 1, 1);
                     _TimeSign = _TimeSign.AddYears(1);
-                    str = "yyyy'.log'";
+                    format = "yyyy'.log'";
                     break;
             }
 
-            return now.ToString(str);
+            return now.ToString(format);
         }
 
         private void FileWrite(Message message)

@@ -10,7 +10,7 @@ namespace ThridLibray
         /// <summary>
         /// 信息时间
         /// </summary>
-        private DateTime _DataTime;
+        private DateTime _DateTime;
 
         /// <summary>
         /// 相关信息
@@ -24,7 +24,7 @@ namespace ThridLibray
 
         public DateTime DateTime
         {
-            get { return this._DataTime; }
+            get { return this._DateTime; }
         }
 
         public String Text
@@ -53,7 +53,7 @@ namespace ThridLibray
 
         public Message(DateTime dt, String str, MessageType type)
         {
-            this._DataTime = dt;
+            this._DateTime = dt;
             this._Message = str;
             this._Type = type;
         }
@@ -64,7 +64,7 @@ namespace ThridLibray
         /// </summary>
         public string ToString()
         {
-            return _DataTime.ToString() + "\t" + Text + "\n";
+            return _DateTime.ToString() + "\t" + Text + "\n";
         }
     }
 }

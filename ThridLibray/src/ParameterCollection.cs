@@ -433,25 +433,22 @@ namespace ThridLibray
         /// T only picks the gateway node kind. Any exception is reported through Catcher and
         /// produces null.
         /// </summary>
-        private object GetPropertyValue<T>(object obj, string name, bool custom)
+        private object GetPropertyValue<T>(object target, string name, bool custom)
         {
             PropertyInfo pi;
-            object _object;
             try
             {
                 if (!custom)
                 {
                     // The lookup is non-public only, so a public property with the same name is
                     // not found and the call falls through to the gateway.
-                    pi = obj.GetType().GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                    pi = target.GetType().GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance);
                     if (pi != null)
                     {
-                        _object = pi.GetValue(obj, null);
-                        return _object;
+                        return pi.GetValue(target, null);
                     }
                 }
-                _object = Gateway<T>(name);
-                return _object;
+                return Gateway<T>(name);
             }
             catch (Exception e)
             {
@@ -464,27 +461,27 @@ namespace ThridLibray
         /// Picks the overload by the runtime types of argv, so a null element throws and ends in
         /// null. A missing method also returns null.
         /// </summary>
-        private object GetParameterNode(object obj, string methodname, params object[] argv)
+        private object GetParameterNode(object target, string methodname, params object[] argv)
         {
-            object _object = null;
+            object node = null;
             try
             {
-                int value = argv.GetLength(0);
-                Type[] types = new Type[value];
-                for (int i = 0; i < value; i++)
+                int argCount = argv.GetLength(0);
+                Type[] types = new Type[argCount];
+                for (int i = 0; i < argCount; i++)
                     types[i] = argv[i].GetType();
 
-                MethodInfo mi = obj.GetType().GetMethod(methodname, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, types, null);
+                MethodInfo mi = target.GetType().GetMethod(methodname, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, types, null);
                 if (mi == null)
-                    return _object;
+                    return node;
 
-                _object = mi.Invoke(obj, argv);
-                return _object;
+                node = mi.Invoke(target, argv);
+                return node;
             }
             catch (Exception e)
             {
                 Catcher.Show(e);
-                return _object;
+                return node;
             }
         }
 
@@ -602,31 +599,31 @@ namespace ThridLibray
                 m_analog = null;
             }
 
-            if (m_imageFormat != (CLC_ImageFormatControl)null)
+            if (m_imageFormat != null)
             {
                 m_imageFormat.Dispose();
                 m_imageFormat = null;
             }
 
-            if (m_isp != (CLC_ISPControl)null)
+            if (m_isp != null)
             {
                 m_isp.Dispose();
                 m_isp = null;
             }
 
-            if (m_deviceCtl != (CLC_DeviceControl)null)
+            if (m_deviceCtl != null)
             {
                 m_deviceCtl.Dispose();
                 m_deviceCtl = null;
             }
 
-            if (m_transport != (CLC_TransportLayerControl)null)
+            if (m_transport != null)
             {
                 m_transport.Dispose();
                 m_transport = null;
             }
 
-            if (m_digitalIOCtl != (CLC_DigitalIOControl)null)
+            if (m_digitalIOCtl != null)
             {
                 m_digitalIOCtl.Dispose();
                 m_digitalIOCtl = null;

@@ -73,7 +73,7 @@ namespace ThridLibray
         private GrabbedDelegate m_ImageGrabDelegate = null;   // 回调事件
 
         //回调用户数据
-        private IntPtr m_pUmanagedParam = IntPtr.Zero;   // 回调事件参数
+        private IntPtr m_pUnmanagedParam = IntPtr.Zero;   // 回调事件参数
 
         // 流统计信息
         private StreamStatisticsInfo m_oStreamStatsInfo = new StreamStatisticsInfo();
@@ -408,16 +408,16 @@ namespace ThridLibray
             ChunkData chunkdata = new ChunkData();
             // get chunkdata
             uint chunkCount = frame.getChunkCount();
-            uint value = 0;
-            // Each chunk index fills a value and a fresh string list, which are stored in
+            uint chunkId = 0;
+            // Each chunk index fills a chunk id and a fresh string list, which are stored in
             // chunkdata under the same index.
             for (uint i = 0; i < chunkCount; i++)
             {
                 List<string> chunk = new List<string>();
                 unsafe
                 {
-                    frame.getChunkDataByIndex(i, &value, ref chunk);
-                    chunkdata.SetChunkData(i, value, chunk);
+                    frame.getChunkDataByIndex(i, &chunkId, ref chunk);
+                    chunkdata.SetChunkData(i, chunkId, chunk);
                 }
             }
 
@@ -506,7 +506,7 @@ namespace ThridLibray
 
 
                 //获取用户数据地址
-                m_pUmanagedParam = pParam;
+                m_pUnmanagedParam = pParam;
             }
             catch (System.Exception ex)
             {
@@ -599,7 +599,7 @@ namespace ThridLibray
                 {   
                     // The pointer passed here is the frame's own buffer, which is disposed in
                     // finally once the handler returns.
-                    m_ImageGrabDelegate(m_pUmanagedParam, frame.getImage(), (int)frame.getImageSize(), (int)frame.getImageWidth(), (int)frame.getImageHeight());
+                    m_ImageGrabDelegate(m_pUnmanagedParam, frame.getImage(), (int)frame.getImageSize(), (int)frame.getImageWidth(), (int)frame.getImageHeight());
                 }
                 else if (m_UsingCacheThread && m_grabbThread != null)
                 {
@@ -613,12 +613,12 @@ namespace ThridLibray
                     ChunkData chunkdata = new ChunkData();
                     // get chunkdata
                     uint chunkCount = frame.getChunkCount();
-                    uint value = 0;
+                    uint chunkId = 0;
                     for (uint i = 0; i < chunkCount; i++)
                     {
                         List<string> chunk = new List<string>(); 
-                        frame.getChunkDataByIndex(i, &value, ref chunk);
-                        chunkdata.SetChunkData(i, value, chunk);
+                        frame.getChunkDataByIndex(i, &chunkId, ref chunk);
+                        chunkdata.SetChunkData(i, chunkId, chunk);
                     }
 
                     // 构造用户回调事件

@@ -68,7 +68,7 @@ namespace ThridLibray
                 }
 
                 int[] iSrcStrides = new int[4];
-                if (!m_convert.FillImageStride(eSrcFmt, (int)width, iSrcStrides))
+                if (!m_convert.FillImageStride(eSrcFmt, width, iSrcStrides))
                 {
                     return bRet;
                 }
@@ -80,7 +80,7 @@ namespace ThridLibray
                 }
 
                 int[] iDstStrides = new int[4];
-                if (!m_convert.FillImageStride(eDstFmt, (int)width, iDstStrides))
+                if (!m_convert.FillImageStride(eDstFmt, width, iDstStrides))
                 {
                     return false;
                 }
